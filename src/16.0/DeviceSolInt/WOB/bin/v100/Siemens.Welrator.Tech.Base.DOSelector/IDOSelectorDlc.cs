@@ -1,0 +1,5 @@
+using Siemens.Automation.ObjectFrame ;
+namespace Siemens.Welrator.Tech.Base . DOSelector {
+public interface IDOSelectorDlc {
+IAdaptedObjects CreateAdaptedObjects ( ICoreObject root , int [ ] allowedTelegramIds ,
+GetToNameCallback getToNameCallback , GetTelegramNameCallback getTelegramNameCallback ) ; } }

@@ -1,0 +1,33 @@
+using System.ComponentModel;
+using System;
+using System.Globalization;
+using Siemens.Automation.Basics.Browsing;
+using Siemens.Automation.Basics.DataBinding;
+using Siemens.Automation.ObjectFrame;
+using Siemens.Welrator.Tech.PEUtilities;
+
+namespace Siemens.Welrator.Tech.Base.DOSelector
+{
+	internal class RadioAdapterTypeConverter : TypeConverter
+	{
+		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+		{
+			PETypeDescriptorContext context2 = context as PETypeDescriptorContext;
+			if (context2 != null)
+			{
+				return context2.PropertyAdapter is RadioAdapter;
+			}
+			return base.CanConvertFrom(context, sourceType);
+		}
+
+		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+		{
+			PETypeDescriptorContext context2 = context as PETypeDescriptorContext;
+			if ((context2 != null) && (context2.PropertyAdapter is RadioAdapter))
+			{
+				return value;
+			}
+			return base.ConvertFrom(context, culture, value);
+		}
+	}
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Drawing.Design;
+using System.ComponentModel;
+using Siemens.Automation.Basics;
+using Siemens.Automation.Basics.DataBinding;
+using Siemens.Automation.FrameApplication.ObjectPicker;
+using Siemens.Automation.Basics.Shared;
+using Siemens.Automation.Basics.Shared.State;
+using System.Windows.Forms;
+
+namespace Siemens.Welrator.Tech.Base.DOSelector
+{
+    public class DOSelectorUITypeEditor :  ObjectPickerUITypeEditor, IDisposable
+    {
+        #region constructor
+
+        public DOSelectorUITypeEditor(IObjectPickerContext context,IWorkingContext workingContext)
+        {
+            DOSelectorOPInterface interface_ = new DOSelectorOPInterface(context, "", workingContext);
+            this.ObjectPickerInterface = interface_;
+        }
+
+        public IObjectPicker ObjectPickerInterface { get; set; }
+
+        #endregion constructor
+
+        #region override
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+        {
+            return UITypeEditorEditStyle.Modal;
+        }
+
+        #endregion override
+        #region private methods
+        private DOSelectorControl m_Control;
+
+        private void m_Control_VisibleChanged(object sender, EventArgs e)
+        {
+        }
+
+        private void DoCloseEditor(object source, EventArgs args)
+        {          
+            if (null != m_Control  && m_Control.OkClicked)
+            {
+                if (null != PlatformTypeDescriptorContext)
+                {
+                    IPropertyAdapter adapter = PlatformTypeDescriptorContext.PropertyAdapter;
+                    Selectable select = Value as Selectable;
+                    if (null != select)
+                    {
+                        select.ShowAllModules = m_Control.ShowAllModules;
+                    }
+                    adapter.PropertyValue=Value;
+                }
+            }
+            this.CloseEditor(source, args);
+
+            if (null != m_Control && !m_Control.Disposing)
+            {
+                m_Control.Dispose();
+                m_Control = null;
+            }
+        }
+
+        #endregion private methods
+
+
+        public bool OkClicked
+        {
+            get { return (m_Control==null || m_Control.OkClicked); }
+        }
+
+        protected override object Value
+        {
+            get
+            {
+                if (null != m_Control)
+                {
+                    return m_Control.ObjectPickerInterface.SelectedValue;
+                }
+                return base.Value;
+            }
+        }
+
+        #region IDisposable Members
+
+        public void Dispose()
+        {
+            if (null != m_Control)
+            {
+                m_Control.Dispose();
+            }
+        }
+
+        #endregion
+    }
+}
