@@ -2,7 +2,6 @@ using System;
 using Siemens.Automation.Basics;
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.FrameApplication;
-using Siemens.Automation.FrameApplication.Desktop;
 using Siemens.Automation.FrameApplication.ObjectPicker;
 using Siemens.Automation.ObjectFrame;
 using Siemens.Automation.UI.Controls;

@@ -1,8 +1,6 @@
-using Siemens.Welrator.Hwcn;
 using Siemens.Welrator.HwConfiguration.Model;
 using Siemens.Automation.Basics;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Automation.ObjectFrame.Meta;
 using Siemens.Automation.Basics.Browsing;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector

@@ -1,14 +1,11 @@
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Automation.ObjectFrame.Meta;
 using Siemens.Welrator.HwConfiguration.Model;
 using Siemens.Welrator.Tech.Base.DOSelector.Openness;
 using Siemens.Welrator.Tech.Base.DOSelector.Properties;
 using System.Windows.Forms;
-using Siemens.Welrator.Hwcn;
 using Siemens.Automation.Basics;
 using Siemens.Automation.Basics.DataBinding;
-using Siemens.Automation.Basics.Descriptors;
 using Siemens.Automation.UI.Controls;
 using Siemens.Automation.FrameApplication.ObjectPicker;
 

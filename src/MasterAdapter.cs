@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Siemens.Automation.Basics;
 using Siemens.Automation.Basics.DataBinding;
-using Siemens.Automation.Basics.Descriptors;
 using Siemens.Automation.FrameApplication.ObjectPicker;
 using Siemens.Automation.ObjectFrame;
 using Siemens.Welrator.HwConfiguration.Model;

@@ -1,6 +1,5 @@
 using System.Text;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Automation.ObjectFrame.Commands;
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation;
 using Siemens.Welrator.Tech.Base.DOSelector.Properties;

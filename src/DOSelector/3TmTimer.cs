@@ -3,13 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Automation.ObjectFrame.Commands;
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation;
-using Siemens.Welrator.Hwcn.Model;
-using Siemens.Welrator.Hwcn;
 using System.Windows.Forms;
-using Siemens.Automation.Basics.Descriptions;
 using Siemens.Automation.Basics;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector
@@ -68,6 +64,11 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             TlgInfoMap.Add(392, new TlgInfo(6, 0, 24, 24));
             TlgInfoMap.Add(393, new TlgInfo(8, 0, 24, 24));
         }
+
+        /// <summary>
+        /// The id of the DI (MIP timer) channels, handed as the DiDq filter value.
+        /// </summary>
+        internal enum Directions : uint { MIPTimer = 65536 }
 
         public Tlg39x()
         {

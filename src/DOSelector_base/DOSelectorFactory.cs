@@ -4,7 +4,6 @@ using Siemens.Automation.UI.Controls;
 using Siemens.Automation.FrameApplication;
 using Siemens.Welrator.Tech.Base.DOSelector.Properties;
 using Siemens.Automation.FrameApplication.ObjectPicker;
-using Siemens.Welrator.Hwcn.Basics.Utilities.Browsing;
 using Siemens.Automation.Basics;
 using Siemens.Automation.CommonServices;
 

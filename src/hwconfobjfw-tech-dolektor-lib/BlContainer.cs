@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using Siemens.Automation.Basics;
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.Basics.DataBinding;
-using Siemens.Automation.Basics.IO;
 using Siemens.Automation.FrameApplication;
 using Siemens.Automation.FrameApplication.ObjectPicker;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Automation.UI.Controls.PropertyEditing.Utility;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector
 {

@@ -6,20 +6,15 @@ using Convert = System.Convert;
 using Siemens.Automation.Basics;
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.Basics.DataBinding;
-using Siemens.Automation.Basics.IO;
 using Siemens.Automation.CommonServices;
-using Siemens.Automation.CommonServices.Serialization;
 using Siemens.Automation.FrameApplication;
 using Siemens.Automation.FrameApplication.ObjectPicker;
 using Siemens.Automation.ObjectFrame;
 using Siemens.Automation.ObjectFrame.Events;
-using Siemens.Automation.ObjectFrame.Meta;
 using Siemens.Automation.UI.Controls;
-using Siemens.Automation.UI.Controls.PropertyEditing;
-using Siemens.Automation.UI.Controls.PropertyEditing.Utility;
-using Siemens.Welrator.HwConfiguration.BusinessLogic.Utility;
 using Siemens.Welrator.HwConfiguration.Basics.Utilities.Addresses;
 using Siemens.Welrator.HwConfiguration.BusinessLogic.Constants;
+using AttributeValues = Siemens.Welrator.HwConfiguration.BusinessLogic.Constants.AttributeValues;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector
 {

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using Siemens.Automation.Basics;
 using Siemens.Automation.Basics.DataBinding;
 using Siemens.Automation.FrameApplication.ObjectPicker;
-using Siemens.Automation.Basics.Shared;
-using Siemens.Automation.Basics.Shared.State;
 using System.Windows.Forms;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector

@@ -5,9 +5,7 @@ using Siemens.Automation.ObjectFrame;
 using Siemens.Automation.Basics;
 using Siemens.Welrator.HwConfiguration.Basics.Basics;
 using Siemens.Automation.Basics.Browsing;
-using Siemens.Automation.ObjectFrame.Internal;
 using Siemens.Welrator.HwConfiguration.Basics.Utilities.Addresses;
-using Siemens.Welrator.HwConfiguration.BusinessLogic.Addresses;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector
 {

@@ -70,7 +70,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
         private bool IsTM(Selectable sel)
         {
-            return Selectable.DOType_TM == sel.DOType;
+            return (int)EnumDOType.DO_TM == sel.DOType;
         }
         // + + + + + inherited methods + + + + +
 

@@ -168,7 +168,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 			Selectable = o as Selectable;
 			PropertyValue = CoreObject != null ? this : null;
 
-			if ((Selectable != null) && (Selectable.DOType_TM != Selectable.DOType))
+			if ((Selectable != null) && ((int)EnumDOType.DO_TM != Selectable.DOType))
 				if (HeadNamingCoreObject != null)
 				{
 					if (HeadNamingCoreObject.IsTypeOf(typeof (Siemens.Welrator.HwConfiguration.Model.S7ControllerTargetData)))

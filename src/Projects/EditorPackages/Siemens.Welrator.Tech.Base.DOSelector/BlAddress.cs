@@ -5,7 +5,6 @@ using Siemens.Automation.ObjectFrame;
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.Basics;
 using Siemens.Automation.Basics.DataBinding;
-using Siemens.Automation.Internal;
 using Siemens.Welrator.HwConfiguration.Basics.Utilities;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector
@@ -83,12 +82,12 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         {
             if (!InternalUse)
             {
-                this.Address.UnsubscribeObjectChanged(OnChange);
+                this.Address.UnsubscribeObjectChanged(OnAddressChanged);
             }
             this.Selectable = o as Selectable;
             if (!InternalUse)
             {
-                this.Address.SubscribeObjectChanged(OnChange);
+                this.Address.SubscribeObjectChanged(OnAddressChanged);
             }
             this.PropertyValue = this;
         }
@@ -155,6 +154,11 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                 }
                 BlContainer.MasterAdapter.RaiseUpdateEvent();
             }
+        }
+
+        private void OnAddressChanged(object sender, EventArgs e)
+        {
+            OnChange(sender, e as Siemens.Automation.ObjectFrame.Events.CoreObjectEventArgs);
         }
 
         private bool ContainsCurrentAddress(Selectable selectable)

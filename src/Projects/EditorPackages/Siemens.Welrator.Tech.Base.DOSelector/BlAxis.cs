@@ -43,8 +43,8 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                 if (this.Selectable == null) return EnumDOType.DO_ERROR;
                 switch (this.Selectable.DOType)
                 {
-                    case DriveObjectType.C_NO_TM: return EnumDOType.DO_NO_TM;
-                    case DriveObjectType.C_TM: return EnumDOType.DO_TM;
+                    case (int)EnumDOType.DO_NO_TM: return EnumDOType.DO_NO_TM;
+                    case (int)EnumDOType.DO_TM: return EnumDOType.DO_TM;
                     default: return EnumDOType.DO_ERROR;
                 }
             }
@@ -206,7 +206,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
                 if (this.IsTorquePicker())
                 {
-                    var act = this.MasterAdapter._getActorSelectable(Provider as IDOSelectorDataProvider3);
+                    var act = MasterAdapter._getActorSelectable(Provider as IDOSelectorDataProvider3);
                     if (act != null && act.TorqueRootNamingDeviceItem != null)
                         hwcnName = act.TorqueRootNamingDeviceItem.Name + ".";
                     else if (this.Selectable != null && this.Selectable.Telegram != null)

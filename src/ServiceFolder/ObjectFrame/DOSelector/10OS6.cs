@@ -3,18 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Windows.Forms;
-using Siemens.Automation.ObjectFrame.ORTS;
 using Siemens.Automation.Basics;
 using Siemens.Automation.Basics.Browsing;
-using Siemens.Welrator.Hwcn;
-using Siemens.Welrator.Hwcn.Model;
-using Siemens.Welrator.Hwcn.Utilities;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Automation.Basics.Descriptions;
-using Siemens.Automation.Basics.Cooperation.Json;
-using Siemens.Automation.CommonServices.Tracing;
-using Siemens.Automation.Basics.Settings;
-using Siemens.Welrator.Utilities.Descriptions;
 using Siemens.Welrator.Tech.Base.DOSelector.Properties;
 
 
@@ -263,7 +254,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                         x.ChannelDisplayString = x.Name;
 
                         x.HeadNamingCoreObject = drive.DeviceItem.LinkedTarget.CoreObject;
-                        x.DOType = DO_TYPE.DRIVE_STATIC;
+                        x.DOType = (int)EnumDOType.DO_NO_TM;
                     }
                     , drive.DeviceItem)
                     );

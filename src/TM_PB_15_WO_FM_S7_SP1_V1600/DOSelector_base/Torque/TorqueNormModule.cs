@@ -2,7 +2,6 @@ using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.FrameApplication.ObjectPicker;
 using Siemens.Automation.ObjectFrame;
 using Siemens.Automation.UI.Controls;
-using Siemens.Welrator.Hwcn;
 using Siemens.Welrator.Tech.Base.DOSelector.Properties;
 using System.Collections.Generic;
 using System;

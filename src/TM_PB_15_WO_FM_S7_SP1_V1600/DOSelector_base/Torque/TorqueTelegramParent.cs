@@ -4,7 +4,6 @@ using Siemens.Automation.Basics.Browsing;
 using Siemens.Welrator.Tech.Base.DOSelector.Properties;
 using Siemens.Automation.UI.Controls;
 using Siemens.Automation.FrameApplication.ObjectPicker;
-using Siemens.Welrator.Hwcn;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Automation.Basics.Subscribing;
 using Siemens.Automation.Basics.Browsing;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector

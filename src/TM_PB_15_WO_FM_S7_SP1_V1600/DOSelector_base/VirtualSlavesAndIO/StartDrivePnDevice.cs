@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Automation.Basics.Subscribing;
 using Siemens.Automation.Basics.Browsing;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector

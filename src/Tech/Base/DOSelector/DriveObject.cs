@@ -52,6 +52,11 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             s_Enrollees.Add("Siemens.Welrator.Tech.Base.DOSelector.Browsing.TmGaNDrive", new TmGaNDrive());
         }
 
+        /// <summary>
+        /// The PROFINET API numbers of the StartDrive and TM submodules; their ident numbers carry the telegram id.
+        /// </summary>
+        internal enum ProfinetComponentApi : uint { StartDrive = 0x3A00, Tm = 0x3D00 }
+
         internal delegate IBrowsableCollection GetCollectionDelegate(IBrowsable parent, IBrowsingFilter filter);
         internal delegate IList<DriveObject> ProposedBrowsablesDelegate(AddressProvidingObject parent);
 

@@ -60,7 +60,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             try
             {
                 DeviceItem devitem = parent_sam.DeviceItem;
-                OperatingModeGeneralValues opmode = devitem.OperatingModeGeneral;
+                var opmode = devitem.OperatingModeGeneral;
             }
             catch (AttributeNotFoundException)
             {

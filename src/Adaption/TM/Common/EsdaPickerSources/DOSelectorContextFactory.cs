@@ -22,13 +22,13 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                context = new DOSelectorContext4MipTlg39x(dataProvider, (uint)Tlg39x.Directions.MIPTimer);
                break;
             case DOSelectorTypes.CamTimerDQ:
-               context = new DOSelectorContext4TDiDq(dataProvider, (uint)TelegramTimer.Directions.TimerAndDiDqTransfer, "DiDqOnly");
+               context = new DOSelectorContext4TDiDq(dataProvider, (uint)TmTimer.Directions.TimerAndDiDqTransfer, "DiDqOnly");
                break;
             case DOSelectorTypes.MipTimerDI:
-               context = new DOSelectorContext4MipTimerDI(dataProvider, (uint)TelegramTimer.Directions.MIPTimer);
+               context = new DOSelectorContext4MipTimerDI(dataProvider, (uint)TmTimer.Directions.MIPTimer);
                break;
             case DOSelectorTypes.AnyMip:
-               context = new DOSelectorContext4TDiDq(dataProvider, (uint)TelegramTimer.Directions.MIPTimer, "DiDqOnly");
+               context = new DOSelectorContext4TDiDq(dataProvider, (uint)TmTimer.Directions.MIPTimer, "DiDqOnly");
                break;
             case DOSelectorTypes.EncodersFromDrive:
                context = new DOSelectorContext4TM_Drives(dataProvider);

@@ -2,7 +2,6 @@ using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.ObjectFrame;
 using System.Collections.Generic;
 using System.Linq;
-using Siemens.Welrator.Tech.PEUtilities;
 using System;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector

@@ -1,7 +1,6 @@
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.ObjectFrame;
 using System.Collections.Generic;
-using Siemens.Welrator.Tech.PEUtilities;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector
 {

@@ -3,7 +3,6 @@ using System;
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.Basics.DataBinding;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Welrator.Tech.PEUtilities;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector
 {

@@ -4,7 +4,6 @@ using System.Globalization;
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.Basics.DataBinding;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Welrator.Tech.PEUtilities;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector
 {

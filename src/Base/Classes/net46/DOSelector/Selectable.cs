@@ -1,6 +1,5 @@
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Automation.Basics.BrowsingService;
 using Siemens.Welrator.Tech.Base.DOSelector.Openness;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector

@@ -10,6 +10,11 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
     /// </summary>
     internal class TmTimer : AddressProvidingObject, IOpennessChannelRelevant
     {
+        /// <summary>
+        /// The DI (MIP timer) and DQ (timer and DI/DQ transfer) channel ids, handed as the DiDq filter value.
+        /// </summary>
+        internal enum Directions : uint { MIPTimer = 65536, TimerAndDiDqTransfer = 65537 }
+
         public TmTimer() : base() { }
 
         public TmTimer(DeviceItem item) : base(item) { }

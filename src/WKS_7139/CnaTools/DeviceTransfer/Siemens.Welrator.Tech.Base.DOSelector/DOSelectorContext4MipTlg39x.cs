@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using Siemens.Automation.FrameApplication.OpennessEXT.ControlInformation;
 using Siemens.Automation.Basics.DataBinding;
 using Siemens.Automation.ObjectFrame;
 using Siemens.Automation.FrameApplication;

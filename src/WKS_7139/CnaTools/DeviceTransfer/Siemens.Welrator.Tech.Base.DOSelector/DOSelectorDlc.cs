@@ -1,13 +1,8 @@
 using Siemens.Automation.Basics;
 using Siemens.Automation.Basics.DataBinding;
-using Siemens.Automation.CommonServices.Diagnostics;
 using Siemens.Automation.ObjectFrame;
-using Siemens.Automation.ObjectFrame.DataBinding;
 using Siemens.Automation.FrameApplication;
-using Siemens.Automation.FrameApplication.OpennessEXT.ControlInformation;
 
-using Siemens.Welrator.Hwcn.Itf;
-using Siemens.Welrator.Hwcn.Itf.Basics;
 
 using Siemens.Welrator.Tech.Base.DOSelector;
 using Siemens.Welrator.Tech.Base.DOSelector.Openness;

@@ -5,14 +5,12 @@ using System.Linq;
 
 using Siemens.Automation.Basics.Browsing;
 using Siemens.Automation.Basics.DataBinding;
-using Siemens.Automation.CommonServices.Diagnostics;
 using Siemens.Automation.DomainModel;
 using Siemens.Automation.ObjectFrame;
 using Siemens.Welrator.HwConfiguration.BusinessLogic.Constants;
+using AttributeValues = Siemens.Welrator.HwConfiguration.BusinessLogic.Constants.AttributeValues;
 using Siemens.Welrator.HwConfiguration.Model;
 using Siemens.Welrator.HwConfiguration.Basics.Basics;
-using Siemens.Welrator.HwConfiguration.Interfaces;
-using Siemens.Welrator.Tech.Openness.Addresses;
 using Siemens.Welrator.HwConfiguration.Basics.Utilities.Addresses;
 
 namespace Siemens.Welrator.Tech.Base.DOSelector

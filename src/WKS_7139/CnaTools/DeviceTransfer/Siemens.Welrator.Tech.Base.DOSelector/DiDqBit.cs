@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Siemens.Automation.Basics.Browsing;
-using Siemens.Automation.CommonServices.Diagnostics;
-using Siemens.Welrator.Tech.Openness.Addresses;
 using Siemens.Welrator.Tech.Base.DOSelector;
 using Siemens.Welrator.Tech.Base.DOSelector.Openness;
 

@@ -4,6 +4,7 @@ public enum ChannelIoType {
 None , Input , Output , Unknown = 255 , }
 internal interface IOpennessChannelHelper {
 bool GetAddress ( ChannelIoType ioType , out int bitAddress ) ; int GetChannelNumber ( ) ; }
+internal interface IOpennessChannelRelevant { }
 public interface IAddressResolver {
 bool ResolveAddress ( IBrowsable moduleInOut , out int address ) ;
 bool ResolveAddresses ( IBrowsable moduleIn , IBrowsable moduleOut , out int addressIn ,
