@@ -439,7 +439,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         /// </summary>
         public static IAddressResolver GetAddressResolver(ICoreObject cpu, IWorkingContext workingcontext)
         {
-            if(cpu == null || cpu.IsTypeOf(typeof(S7ControllerTargetData)) == false)
+            if(cpu == null || cpu.IsTypeOf(typeof(Siemens.Welrator.HwConfiguration.Model.S7ControllerTargetData)) == false)
             {
                 throw new ArgumentException();
             }

@@ -28,6 +28,13 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             return UITypeEditorEditStyle.Modal;
         }
 
+        protected override Control CreatePickerControl()
+        {
+            m_Control = new DOSelectorControl(ObjectPickerInterface);
+            m_Control.VisibleChanged += m_Control_VisibleChanged;
+            m_Control.PickerClosed += DoCloseEditor;
+            return m_Control;
+        }
         #endregion override
         #region private methods
         private DOSelectorControl m_Control;
