@@ -138,7 +138,7 @@ namespace Siemens.Automation.FrameApplication.ObjectPicker
     public class ObjectPickerControl : UserControl
     {
         private const string GenericBrowser = "Siemens.Automation.CommonServices.GenericBrowser";
-        private readonly TreeView m_Tree = new TreeView { Name = "Tree", Dock = DockStyle.Left };
+        private readonly TreeView m_Tree = new TreeView { Name = "Tree", Dock = DockStyle.Left, Width = 230 };
         private readonly ListBox m_Content = new ListBox { Name = "Content", Dock = DockStyle.Fill };
         private readonly FlowLayoutPanel m_Options = new FlowLayoutPanel { Name = "Options", Dock = DockStyle.Top, AutoSize = true };
         private readonly FlowLayoutPanel m_Acknowledge = new FlowLayoutPanel { Name = "Acknowledge", Dock = DockStyle.Bottom, AutoSize = true };

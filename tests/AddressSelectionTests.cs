@@ -76,6 +76,24 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
         }
 
         [Fact]
+        public void RenamedModuleRenamesTheAxisAndDeletedTelegramClearsIt()
+        {
+            m_Objects["Input"].StringValue = "200";
+            int changes = 0;
+            m_Objects.ObjectChanged += (s, e) => changes++;
+
+            m_Configuration.DriveModule.Name = "Axis_2";
+
+            Assert.Equal("IM 155-6 PN ST.Axis_2", this["Axis"]);
+            Assert.Equal(1, changes);
+
+            m_Configuration.DriveTelegram3.Delete();
+
+            Assert.Equal("", this["Axis"]);
+            Assert.Equal("", this["Input"]);
+        }
+
+        [Fact]
         public void AddressThatNoModuleUsesClearsTheSelection()
         {
             m_Objects["Input"].StringValue = "300";
