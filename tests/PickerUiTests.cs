@@ -142,6 +142,9 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
             IPropertyAdapter axisAdapter = adapter["Axis"];
             UITypeEditor editor = (UITypeEditor)axisAdapter.TypeEditor;
             Assert.Equal(UITypeEditorEditStyle.Modal, editor.GetEditStyle(null));
+            IPromptTextServiceProvider prompt = (IPromptTextServiceProvider)((IServiceProvider)axisAdapter).GetService(typeof(IPromptTextServiceProvider));
+            Assert.True(prompt.IsPromptText(null));
+            Assert.Equal("< Select device and drive axis >", prompt.GetPromptText(null, null).ToString());
             EditorService service = new EditorService(form =>
             {
                 Choose(form, "Drive_4", "Drive_4");

@@ -19,6 +19,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         {
             this.ReadOnly = false;
             TypeEditor = new DOSelectorUITypeEditor(new DOSelectorContext(provider), provider.WorkingContext);
+            PromptProvider = new PromtProvider();
         }
 
         public ICoreObject CoreObject
