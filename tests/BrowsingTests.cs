@@ -166,6 +166,21 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
         }
 
         [Fact]
+        public void Telegram39xRelationKeepsOnlyTheTelegramsTheFilterAllows()
+        {
+            string relation = Prefix + "Browsing.Slave.Tlg39xs";
+
+            Assert.Single(DriveObject.GetChildren(relation, m_Configuration.Head, new EqualsFilter(Prefix + "Browsing.Extension.TelegramId", "391", false)));
+            Assert.Empty(DriveObject.GetChildren(relation, m_Configuration.Head, new EqualsFilter(Prefix + "Browsing.Extension.TelegramId", "392", false)));
+        }
+
+        [Fact]
+        public void BuiltinsFolderIsOfferedForADeviceThatIsNotTheController()
+        {
+            Assert.IsType<BuiltinsFolder>(Assert.Single(DriveObject.GetChildren(Prefix + "Browsing.PLC.Builtins", m_Configuration.Head, null)));
+        }
+
+        [Fact]
         public void SelectableCheckerAcceptsOnlyTheDriveObjectsThatCanBeConnected()
         {
             ObjectPickerContext context = Context(DOSelectorTypes.Auto);

@@ -103,13 +103,13 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             var exprGenerator = new ExpressionTreeGenerator(TelegramIsValid);
 
             if (filter != null)
-                filter.GetExpressionTree(exprGenerator);
+                filter = filter.GetExpressionTree(exprGenerator) as IBrowsingFilter;
 
             var param = new BrowsableCollection();
             var drv = parent as DeviceObject;
             var head = drv == null ? new HeadDeviceItem(parent):new HeadDeviceItem(drv.CoreObject);
 
-            return GetBrowsables(head, null, drv);
+            return GetBrowsables(head, null, drv, filter);
         }
 
         internal override IBrowsableCollection Children
@@ -138,7 +138,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
         private const string m_HeadModuleTypeString = "Siemens.Welrator.HwConfiguration.Model.HeadDeviceItemData";
 
-        private BrowsableCollection GetBrowsables(HeadDeviceItem head, DeviceItem addressSubmodule, DeviceObject headItem)
+        private BrowsableCollection GetBrowsables(HeadDeviceItem head, DeviceItem addressSubmodule, DeviceObject headItem, IBrowsingFilter curFilter = null)
         {
             BrowsableCollection ret = new BrowsableCollection();
             if (head == null) return ret;
@@ -156,7 +156,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                 List<AddressObject> addresses = new List<AddressObject>();
                 foreach (DeviceItem tm in submodule.LinkedElements)
                 {
-                    var tlg = CreateTlg39x(submodule, tm, headItem, null);
+                    var tlg = CreateTlg39x(submodule, tm, headItem, curFilter);
                     if (tlg != null) ret.Add(tlg);
                 }
                 
@@ -164,7 +164,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                 if (addresses.FindAll(AddressObject.IsOutput).Count == 1
                     && addresses.FindAll(AddressObject.IsInput).Count == 1) 
                 {
-                    var tlg = CreateTlg39x(submodule, submodule, headItem, null);
+                    var tlg = CreateTlg39x(submodule, submodule, headItem, curFilter);
                     if (tlg != null) ret.Add(tlg);
                 }
             }

@@ -59,8 +59,8 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             S7ControllerTargetData parent_sam = parent as S7ControllerTargetData;
             try
             {
-                DeviceItem devitem = parent_sam.DeviceItem;
-                var opmode = devitem.OperatingModeGeneral;
+                DeviceItem devitem = parent_sam?.DeviceItem;
+                var opmode = devitem?.OperatingModeGeneral;
             }
             catch (AttributeNotFoundException)
             {
