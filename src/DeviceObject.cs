@@ -200,7 +200,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
             if (-1 == id && DeviceItem.LinkedTarget != null && DeviceItem.LinkedTarget.Subtype.Contains("UploadProxy"))
             {
-                if (DeviceModel.PnAPI == 0x3A00 || DeviceModel.PnAPI == 0x3D00)
+                if (DeviceModel.PnAPI == (uint)ProfinetComponentApi.StartDrive || DeviceModel.PnAPI == (uint)ProfinetComponentApi.Tm)
                 {
                     uint SubModuleNoLean = DeviceModel.PnSubmoduleIdentNumber_NoLean & 0xFFFF;
                     if (SubModuleNoLean < 65535)

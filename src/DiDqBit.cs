@@ -109,11 +109,11 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             int id = -1;
             if (Telegram.RadioButtonValue == "6")
             {
-                id = 65536;
+                id = (int)TmTimer.Directions.MIPTimer;
             }
             else if (Telegram.RadioButtonValue == "5")
             {
-                id = 65537;
+                id = (int)TmTimer.Directions.TimerAndDiDqTransfer;
             }
 
             return allowedIds.Contains(id);

@@ -97,7 +97,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 			id = me.DriveTelegram;
 			if (id == -1)
 			{
-				if (me.PnAPI == 0x3A00u || me.PnAPI == 0x3D00u)
+				if (me.PnAPI == (uint)ProfinetComponentApi.StartDrive || me.PnAPI == (uint)ProfinetComponentApi.Tm)
 				{
 					uint subId = me.PnSubmoduleIdentNumber & 0xFFFF;
 					if (subId < 0xFFFF)

@@ -121,8 +121,8 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                     return TmTimerFactory.CreateTMTimer(cpuItem,
                     delegate(string x) { return x.StartsWith("IX_MI"); },
                     delegate(string x) { return x.StartsWith("QX_CAM"); },
-                    delegate(ICoreObject x) { return 65536; },
-                    delegate(ICoreObject x) { return 65537; },
+                    delegate(ICoreObject x) { return (int)TmTimer.Directions.MIPTimer; },
+                    delegate(ICoreObject x) { return (int)TmTimer.Directions.TimerAndDiDqTransfer; },
                     delegate(ref RawTelegram telegram, XmlNode channel)
                     {
                         string blockName = channel.Attributes["name"].Value;

@@ -17,7 +17,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 			ChCountGetter = x => 1;
 			Name = "";
 			RadioButtonValue = "0";
-			DOType = 0;
+			DOType = (int)EnumDOType.DO_NO_TM;
 			NamingDeviceItem = null;
 			HeadNamingCoreObject = null;
 			TorqueCoreObject = null;

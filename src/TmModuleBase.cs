@@ -147,7 +147,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             telegram.HeadNamingCoreObject = item.LinkedController.CoreObject;
         }
         telegram.RadioButtonValue = "1";
-        telegram.DOType = 1;
+        telegram.DOType = (int)EnumDOType.DO_TM;
 
         return telegram;
       }

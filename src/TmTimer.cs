@@ -101,8 +101,8 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             return TmTimerFactory.CreateTMTimer(item,
                 (string x) => (x.StartsWith(@"IX_DI.") || x.StartsWith(@"IX_MI")) && !x.EndsWith(".X"),
                 (string x) => x.StartsWith(@"QX_DO.") || x.StartsWith(@"QX_CAM"),
-                (ICoreObject x) => 65536,
-                (ICoreObject x) => 65537,
+                (ICoreObject x) => (int)Directions.MIPTimer,
+                (ICoreObject x) => (int)Directions.TimerAndDiDqTransfer,
                 null,
                 addressModule);
         }

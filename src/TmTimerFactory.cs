@@ -52,7 +52,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                     telegram.Channel = DiDqBit;
                     telegram.Name = "Channel " + Channel;
                     telegram.IdCoreObject = submod.CoreObject;
-                    telegram.DOType = 1;
+                    telegram.DOType = (int)EnumDOType.DO_TM;
                     if (InputChannelFilter(type))
                     {
                         telegram.RadioButtonValue = @"6";
