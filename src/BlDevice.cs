@@ -35,9 +35,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             if (co != null)
             {
                 string name = (co.GetAttributeSet(typeof(ICoreAttributes)) as ICoreAttributes).Name;
-                string hwcnName = "";
-                HwcnObject hwcnObj = new HwcnObject(o as ICoreObject);
-                hwcnName = hwcnObj.TypeName;
+                string hwcnName = new HwcnObject(co).TypeName;
 
                 return name + " [" + hwcnName + "]";
             }

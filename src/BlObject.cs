@@ -320,10 +320,9 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             {
                 if (MasterAdapter.m_AddresseeDict == null)
                 {
-                    var addrIoType = AttributeValues.IoType.All;
                     MasterAdapter.m_AddresseeDict =
                         AddressServiceUtility.GetAddressServiceProvider(Provider.WorkingContext).GetNavigationService()
-                            .GetAddressees(Provider.Root, addrIoType, null);
+                            .GetAddressees(Provider.Root, AttributeValues.IoType.All, null);
                 }
                 _owner = MasterAdapter.m_AddresseeDict.FirstOrDefault(
                     a =>
@@ -336,7 +335,6 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             else
             {
                 _owner =
-                    (KeyValuePair<ObjectId, IEnumerable<IPropertyContainer>>)
                         AddressServiceUtility.GetAddressServiceProvider(Provider.WorkingContext)
                             .GetNavigationService()
                             .GetAddressees(Provider.Root, ioType, null)

@@ -57,7 +57,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                         if(svc != null)
                         {
                             // TM Axis/Encoder has channels, get specific dds service
-                            ToDoSyncService = svc.GetSynchronServiceForDDS(IsTM(Selectable) ? (uint)Selectable.Channel : 0);
+                            ToDoSyncService = svc.GetSynchronServiceForDDS(IsTM(Selectable) ? Selectable.Channel : 0);
                             break;
                         }
                     }
@@ -94,7 +94,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                     switch(val.Type)
                     {
                         case DoParameterType.Int:
-                            sb.Append(kvp.Key.ToString()).Append(" : ").Append(((int)val.Value).ToString().ToString());
+                            sb.Append(kvp.Key.ToString()).Append(" : ").Append(((int)val.Value).ToString());
                             break;
 
                         case DoParameterType.Bool:

@@ -70,7 +70,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
             if (parent_sam != null)
             {
-                BuiltinsFolder BuiltinsItem = new BuiltinsFolder(new DeviceItem(((S7ControllerTargetData)parent).CoreObject));
+                BuiltinsFolder BuiltinsItem = new BuiltinsFolder(new DeviceItem(parent_sam.CoreObject));
                 if (parent_sam != null) BuiltinsItem.FirstAncestor = parent_sam.FirstAncestor;
                 children.Add(BuiltinsItem);
             }

@@ -14,8 +14,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
         public DOSelectorUITypeEditor(IObjectPickerContext context,IWorkingContext workingContext)
         {
-            DOSelectorOPInterface interface_ = new DOSelectorOPInterface(context, "", workingContext);
-            this.ObjectPickerInterface = interface_;
+            this.ObjectPickerInterface = new DOSelectorOPInterface(context, "", workingContext);
         }
 
         public IObjectPicker ObjectPickerInterface { get; set; }

@@ -365,7 +365,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             {
                 if (m_DeviceItem.LinkedTarget.MC_DriveConfiguration_UsesTransferArea)
                 {
-                    driveProperty = ((uint)(1)).ToString();
+                    driveProperty = "1";
                 }
             }
             // This exceptions are catching implementation errors.

@@ -106,8 +106,8 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                         {
                             // Falls das TM-Module Eingänge oder Ausgänge hat, diese hinzufügen
                             DeviceObject iface = this.Create(new DeviceItem(item.CoreObject));
-                            coll.Add((System.Collections.ICollection)new InOutDrive().GetCollection2(iface,null), false);
-                            coll.Add((System.Collections.ICollection)new OutputModule().GetCollection2(iface, null), false);
+                            coll.Add(new InOutDrive().GetCollection2(iface,null), false);
+                            coll.Add(new OutputModule().GetCollection2(iface, null), false);
                         }
                     }
                 }

@@ -34,7 +34,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             if (s7controllerTargetData != null)
             {
                 LocalModulesFolder res = new LocalModulesFolder(new DeviceItem(
-                    (parent as S7ControllerTargetData).CoreObject));
+                    s7controllerTargetData.CoreObject));
                 if (s7controllerTargetData != null)
                 {
                     res.FirstAncestor = s7controllerTargetData.FirstAncestor;

@@ -105,7 +105,6 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             if (filter != null)
                 filter = filter.GetExpressionTree(exprGenerator) as IBrowsingFilter;
 
-            var param = new BrowsableCollection();
             var drv = parent as DeviceObject;
             var head = drv == null ? new HeadDeviceItem(parent):new HeadDeviceItem(drv.CoreObject);
 
@@ -209,8 +208,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             var driveObject = new DriveObject(submodule);
             if (curFilter != null && curFilter.MatchesFilter(driveObject) == false)
                 return null;
-            var adrMod = submodule;
-            List<AddressObject> addresses = adrMod.LinkedAddresses;
+            List<AddressObject> addresses = submodule.LinkedAddresses;
 
             if (addresses.Count != 2)
                 return null;

@@ -44,7 +44,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
           {
               if (lf.FirstAncestor == null)
               {
-                  cpu = (parent as LocalModulesFolder).DeviceItem;
+                  cpu = lf.DeviceItem;
               }
               else
               {

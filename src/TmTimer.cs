@@ -44,7 +44,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                 if (localModulesFolder.FirstAncestor == null)
                 {
                     // special case for single modules on this department level:
-                    module = (parent as LocalModulesFolder).DeviceItem;
+                    module = localModulesFolder.DeviceItem;
                 }
                 else
                 {

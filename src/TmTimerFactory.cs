@@ -39,7 +39,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             fregdoc.LoadXml(freg);
             foreach (XmlNode channel in iotgdoc.SelectNodes(@"/iodevtypes/device/channels/*"))
             {
-                string Channel = (channel as XmlNode).Attributes["no"].Value;
+                string Channel = channel.Attributes["no"].Value;
                 uint DiDqBit = Convert.ToUInt32(Channel);
                 XmlNode info = fregdoc.SelectSingleNode(@"/freetels/iotg/ioch[@no=""" + Channel + "\"]");
                 if (info != null)
@@ -95,7 +95,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                         }
                         else
                         {
-                            namingSetter(ref telegram, channel as XmlNode);
+                            namingSetter(ref telegram, channel);
                         }
                         timer.RawTelegrams.Add(telegram);
                     }

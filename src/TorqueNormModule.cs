@@ -25,8 +25,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         {
             BrowsableCollection result = new BrowsableCollection();
             this.ShowAllModulesSet(parent as DriveObject);
-            TorqueTelegramParent param;
-            param = parent as TorqueTelegramParent;
+            TorqueTelegramParent param = parent as TorqueTelegramParent;
             if (param != null)
             {
                 HeadDeviceItem headdevice = null;
