@@ -166,10 +166,10 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
             if (o is string)
             {
-                string converter = o as string;
-                if (converter != "")
+                string text = o as string;
+                if (text != "")
                 {
-                    object objectFromString = ConvertFromString(converter, BlContainer.MasterAdapter.DataProvider.AllowedTelegramIds);
+                    object objectFromString = ConvertFromString(text, BlContainer.MasterAdapter.DataProvider.AllowedTelegramIds);
                     if (objectFromString as TelegramDrive != null)
                     {
                         BlContainer.UpdateFromPicker(objectFromString);
@@ -207,7 +207,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
                 if (this.IsTorquePicker())
                 {
-                    var act = MasterAdapter._getActorSelectable(Provider as IDOSelectorDataProvider3);
+                    var act = MasterAdapter.GetActorSelectable(Provider as IDOSelectorDataProvider3);
                     if (act != null && act.TorqueRootNamingDeviceItem != null)
                         hwcnName = act.TorqueRootNamingDeviceItem.Name + ".";
                     else if (this.Selectable != null && this.Selectable.Telegram != null)
@@ -254,13 +254,13 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         {
             StringDictionary filterParameters = new StringDictionary();
             StringBuilder sb = new StringBuilder("");
-            string filterparameters = "";
+            string separator = "";
 
             foreach (int id in allowedTelegramIds)
             {
-                sb.Append(filterparameters);
+                sb.Append(separator);
                 sb.Append(id);
-                filterparameters = ",";
+                separator = ",";
             }
             filterParameters.Add("Siemens.Welrator.Tech.Base.DOSelector.DriveTelegram.TelegramFilter", sb.ToString());
 
@@ -270,26 +270,26 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                 return "";
             }
 
-            BrowsableCollection bac = new BrowsableCollection();
+            BrowsableCollection namedDrives = new BrowsableCollection();
             S7ControllerTargetData s7ControllerTargetData = new S7ControllerTargetData(Provider.Root, null, null, null);
             foreach (DriveObject driveObject in s7ControllerTargetData.GetBrowsedChildren(Provider, "DrivesOnly", filterParameters))
             {
-                BrowsableCollection browsig = new BrowsableCollection();
-                browsig.Add(driveObject.GetBrowsedChildren(Provider, "DrivesOnly", filterParameters), false);
+                BrowsableCollection children = new BrowsableCollection();
+                children.Add(driveObject.GetBrowsedChildren(Provider, "DrivesOnly", filterParameters), false);
 
-                foreach (DriveObject drive in browsig)
+                foreach (DriveObject drive in children)
                 {
                     if (drive["Siemens.Automation.ObjectFrame.ICoreAttributes.Name"].PropertyValue as string == name)
                     {
-                        bac.Add(drive);
+                        namedDrives.Add(drive);
                     }
                 }
             }
             try
             {
-                Utility.Verify(bac.Count == 1);
+                Utility.Verify(namedDrives.Count == 1);
 
-                DriveObject firstDriveObject = bac[0] as DriveObject;
+                DriveObject firstDriveObject = namedDrives[0] as DriveObject;
                 IBrowsableCollection browsableColl;
 
                 if ((firstDriveObject.CoreObject is StartDriveDpDevice) || (firstDriveObject.CoreObject is StartDrivePnDevice))

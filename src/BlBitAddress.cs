@@ -151,10 +151,10 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
         private object ConvertFromString(DeviceItem addressModule, uint bitAddress)
         {
-            BrowsableCollection bac = GetBrowsablesFromModule(addressModule, bitAddress);
+            BrowsableCollection browsables = GetBrowsablesFromModule(addressModule, bitAddress);
 
             List<DiDqBit> allDOs = new List<DiDqBit>();
-            foreach (var child in bac)
+            foreach (var child in browsables)
             {
                 DriveObject driveObj = child as DriveObject;
                 if ((driveObj is TmTimer) || (driveObj is Tlg39x))

@@ -315,7 +315,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                 return null;
             }
 
-            KeyValuePair<ObjectId, IEnumerable<IPropertyContainer>> _owner;
+            KeyValuePair<ObjectId, IEnumerable<IPropertyContainer>> owner;
             if (MasterAdapter.CacheState)
             {
                 if (MasterAdapter.m_AddresseeDict == null)
@@ -324,7 +324,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                         AddressServiceUtility.GetAddressServiceProvider(Provider.WorkingContext).GetNavigationService()
                             .GetAddressees(Provider.Root, AttributeValues.IoType.All, null);
                 }
-                _owner = MasterAdapter.m_AddresseeDict.FirstOrDefault(
+                owner = MasterAdapter.m_AddresseeDict.FirstOrDefault(
                     a =>
                         a.Value.FirstOrDefault(
                             b =>
@@ -334,7 +334,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             }
             else
             {
-                _owner =
+                owner =
                         AddressServiceUtility.GetAddressServiceProvider(Provider.WorkingContext)
                             .GetNavigationService()
                             .GetAddressees(Provider.Root, ioType, null)
@@ -345,12 +345,12 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                                             (b.GetStartAddress() * 8 <= address) &&
                                             (b.GetStartAddress() * 8 + b.GetLength() > address)) != null);
             }
-            if (ObjectId.Null == _owner.Key || _owner.Value == null)
+            if (ObjectId.Null == owner.Key || owner.Value == null)
             {
                 return null;
             }
             return
-                new DeviceItem(Provider.Root.Context.LookupInstance(_owner.Key));
+                new DeviceItem(Provider.Root.Context.LookupInstance(owner.Key));
         }
     }
 }

@@ -181,15 +181,15 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
 		public int OutputAddress
 		{
-			get { return _getAddress(AddressObject.IsOutput); }
+			get { return GetAddress(AddressObject.IsOutput); }
 		}
 
 		public int InputAddress
 		{
-			get { return _getAddress(AddressObject.IsInput); }
+			get { return GetAddress(AddressObject.IsInput); }
 		}
 
-		private int _getAddress(Predicate<AddressObject> pred)
+		private int GetAddress(Predicate<AddressObject> pred)
 		{
 			if (CoreObject == null)
 				return -1;

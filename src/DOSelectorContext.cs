@@ -39,11 +39,11 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
         protected override ICheckableOption[] OnGetCheckableOptions()
         {
-            MultiLanguageString temp = new MultiLanguageString("MyCheckableOptionText",
+            MultiLanguageString optionText = new MultiLanguageString("MyCheckableOptionText",
                 typeof(Siemens.Welrator.Tech.Base.DOSelector.Properties.Resources));
 
-            return new ICheckableOption[] { new MyCheckableOption(CheckableOptionChangedCallback,
-                                                                  temp)
+            return new ICheckableOption[] { new CheckableOption(CheckableOptionChangedCallback,
+                                                                  optionText)
                                           };
         }
 
@@ -112,13 +112,13 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             }
         }
 
-        private class MyCheckableOption : ICheckableOption
+        private class CheckableOption : ICheckableOption
         {
             private CheckedChangedCallBack m_ChangedCallBack;
             private MultiLanguageString m_MultiLanguageText;
-            private MyCheckableOption() { } // prevent the default ctor from being used by other classes
+            private CheckableOption() { } // prevent the default ctor from being used by other classes
 
-            public MyCheckableOption(CheckedChangedCallBack changedCallBack, MultiLanguageString multiLanguageText)
+            public CheckableOption(CheckedChangedCallBack changedCallBack, MultiLanguageString multiLanguageText)
             {
                 this.m_ChangedCallBack = changedCallBack;
                 this.m_MultiLanguageText = multiLanguageText;

@@ -44,7 +44,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                 var encoderData = provider3.GetEncoderData();
                 if(encoderData != null && encoderData.NrOfEncoders > 0)
                 {
-                    var dobj = MasterAdapter._getActorSelectable(provider3);
+                    var dobj = MasterAdapter.GetActorSelectable(provider3);
                     if(dobj != null)
                     {
                         collection.Add(new DriveTelegramEncoderFolder(provider3, dobj));

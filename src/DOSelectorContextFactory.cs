@@ -34,7 +34,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                context = new DOSelectorContext4TM_Drives(dataProvider);
                break;
             case DOSelectorTypes.TorqueData:
-               Selectable actor = MasterAdapter._getActorSelectable(dataProvider as IDOSelectorDataProvider3);
+               Selectable actor = MasterAdapter.GetActorSelectable(dataProvider as IDOSelectorDataProvider3);
                context = new DOSelectorContextTorque(dataProvider, actor);
                break;
             default:

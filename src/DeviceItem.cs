@@ -208,9 +208,9 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             get
             {
                 var result = new List<AddressObject>();
-                IEnumerable<IPropertyContainer> addresses2 = AddressDataAccessService.GetAddresses(m_Object);
+                IEnumerable<IPropertyContainer> addresses = AddressDataAccessService.GetAddresses(m_Object);
 
-                IPropertyContainer addressInput = addresses2.FirstOrDefault(item => (AttributeValues.IoType)item["IoType"].PropertyValue == AttributeValues.IoType.Input);
+                IPropertyContainer addressInput = addresses.FirstOrDefault(item => (AttributeValues.IoType)item["IoType"].PropertyValue == AttributeValues.IoType.Input);
                 if (addressInput != null)
                 {
                     if (AddressDataExtension.GetIsRegistered(addressInput))
@@ -219,7 +219,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                     }
                 }
 
-                IPropertyContainer addressOutput = addresses2.FirstOrDefault(item => (AttributeValues.IoType)item["IoType"].PropertyValue == AttributeValues.IoType.Output);
+                IPropertyContainer addressOutput = addresses.FirstOrDefault(item => (AttributeValues.IoType)item["IoType"].PropertyValue == AttributeValues.IoType.Output);
                 if (addressOutput != null)
                 {
                     if (AddressDataExtension.GetIsRegistered(addressOutput))

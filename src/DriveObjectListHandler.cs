@@ -58,13 +58,13 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 	{
       List<DriveObject> channelRelevantDOs = new List<DriveObject>();
 
-        channelRelevantDOs.AddRange(_getChannelRelevantList(DriveObjectListHandler.m_DriveObjects));
-        channelRelevantDOs.AddRange(_getChannelRelevantList(DriveObjectListHandler.m_BitAddressDriveObjects));
+        channelRelevantDOs.AddRange(GetChannelRelevantList(DriveObjectListHandler.m_DriveObjects));
+        channelRelevantDOs.AddRange(GetChannelRelevantList(DriveObjectListHandler.m_BitAddressDriveObjects));
 
 		return channelRelevantDOs;
 	}
 
-    private IEnumerable<DriveObject> _getChannelRelevantList(IList<DriveObject> l)
+    private IEnumerable<DriveObject> GetChannelRelevantList(IList<DriveObject> l)
     {
         return l.Where(obj => obj is IOpennessChannelRelevant);
     }

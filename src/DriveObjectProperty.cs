@@ -97,12 +97,12 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         /// <returns>Service</returns>
         public object GetService(Type serviceType)
         {
-            object foo = null;
+            object service = null;
 
             if (serviceType == typeof(IPropertyContainer))
-                foo = this;
+                service = this;
 
-            return foo;
+            return service;
         }
 
         #endregion Properties

@@ -458,7 +458,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             return driveList.GetChannelRelevantDriveObjectList();
         }
 
-        internal static Selectable _getActorSelectable(IDOSelectorDataProvider3 provider)
+        internal static Selectable GetActorSelectable(IDOSelectorDataProvider3 provider)
         {
             if (provider == null) return null;
 

@@ -73,13 +73,13 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
         private static void HandleNonTelegram(HeadDeviceItem destCoreObject, DeviceItem alternativeCoreObject, NormModule alternativeAddresses, List<AddressObject> addresses)
 		{
-			foreach (var m_ in addresses.FindAll(AddressObject.IsOutput))
+			foreach (var output in addresses.FindAll(AddressObject.IsOutput))
 			{
-				foreach (var mi in addresses.FindAll(AddressObject.IsInput))
+				foreach (var input in addresses.FindAll(AddressObject.IsInput))
 				{
 					RawTelegram telegram = new RawTelegram();
-					telegram.Input = mi;
-					telegram.Output = m_;
+					telegram.Input = input;
+					telegram.Output = output;
 					telegram.Name = alternativeCoreObject.Name;
 					telegram.NamingDeviceItem = alternativeCoreObject;
 					telegram.HeadNamingCoreObject = destCoreObject.CoreObject;
@@ -153,7 +153,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 			return res;
 		}
 
-		private BrowsableCollection GetBrowsables(HeadDeviceItem head, DeviceItem addressSubmodule, DeviceObject parent1)
+		private BrowsableCollection GetBrowsables(HeadDeviceItem head, DeviceItem addressSubmodule, DeviceObject parent)
         {
             BrowsableCollection browsables = new BrowsableCollection();
 
@@ -193,25 +193,25 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                         continue;
                     }
                     var linkedElems = module.LinkedElements;
-                    var sub2 = linkedElems.FirstOrDefault(x => TEL750 == GetTelegramId(x.CoreObject));
+                    var torqueElement = linkedElems.FirstOrDefault(x => TEL750 == GetTelegramId(x.CoreObject));
                     var normAddresses = new List<AddressObject>();
-                    foreach (var submodule2 in linkedElems)
+                    foreach (var element in linkedElems)
                     {
-                        var actSubAddresses = submodule2.LinkedAddresses;
-                        var actSubTelId = GetTelegramId(submodule2.CoreObject);
+                        var actSubAddresses = element.LinkedAddresses;
+                        var actSubTelId = GetTelegramId(element.CoreObject);
                         if (actSubAddresses.Count == 2 && actSubTelId != -1)
                         {
-                            NormModule normModule = new NormModule(head, module, actSubAddresses, sub2 != null ? sub2.CoreObject : null);
-                            if (parent1 != null)
-                                normModule.FirstAncestor = parent1.FirstAncestor;
+                            NormModule normModule = new NormModule(head, module, actSubAddresses, torqueElement != null ? torqueElement.CoreObject : null);
+                            if (parent != null)
+                                normModule.FirstAncestor = parent.FirstAncestor;
 
                             browsables.Add(normModule);
                         }
                         else if (actSubAddresses.Count == 2 && _ShowAllModules)
                         {
-                            NormModule normModule = new NormModule(head, submodule2, actSubAddresses, null);
-                            if (parent1 != null)
-                                normModule.FirstAncestor = parent1.FirstAncestor;
+                            NormModule normModule = new NormModule(head, element, actSubAddresses, null);
+                            if (parent != null)
+                                normModule.FirstAncestor = parent.FirstAncestor;
 
                             browsables.Add(normModule);
                         }
@@ -226,8 +226,8 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                      && normAddresses.FindAll(AddressObject.IsInput).Count == 1)
                     {
                         NormModule normModule = new NormModule(head, module, normAddresses, submodule != null ? submodule.CoreObject : null);
-                        if (parent1 != null)
-                            normModule.FirstAncestor = parent1.FirstAncestor;
+                        if (parent != null)
+                            normModule.FirstAncestor = parent.FirstAncestor;
 
                         browsables.Add(normModule);
                     }
@@ -252,8 +252,8 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                 DeviceItem alternative = new DeviceItem(alternativeCoreObject);
 
                 NormModule alternativeAddresses = new NormModule(alternative);
-                if (parent1 != null)
-                    alternativeAddresses.FirstAncestor = parent1.FirstAncestor;
+                if (parent != null)
+                    alternativeAddresses.FirstAncestor = parent.FirstAncestor;
 
                 HandleNonTelegram(head, alternative, alternativeAddresses, collectedAddresses);
 
@@ -270,8 +270,8 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                     {
                         var dev = new DeviceItem(o.Parent);
                         NormModule module = new NormModule(dev);
-                        if (parent1 != null)
-                            module.FirstAncestor = parent1.FirstAncestor;
+                        if (parent != null)
+                            module.FirstAncestor = parent.FirstAncestor;
 
                         module.SingleOutputObjects.Add(o);
                         module.SingleInputObjects.AddRange(inpAdds);

@@ -15,13 +15,13 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 		private OutputModule(AddressProvidingObject device, AddressObject output)
 			: base(new DeviceItem(output.Parent))
 		{
-			foreach (AddressObject m_ in device.SingleInputObjects)
+			foreach (AddressObject input in device.SingleInputObjects)
 			{
 				RawTelegram telegram = new RawTelegram();
-				telegram.Input = m_;
+				telegram.Input = input;
 				telegram.Output = output;
 				telegram.Channel = 0;
-				telegram.Name = new DeviceItem(m_.CoreObject).Name;
+				telegram.Name = new DeviceItem(input.CoreObject).Name;
 				DeviceItem curDevMod = new DeviceItem(output.CoreObject);
 				telegram.NamingDeviceItem = curDevMod;
 				if (curDevMod.LinkedTarget != null)
@@ -71,9 +71,9 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 			List<DriveObject> res = new List<DriveObject>();
 			if (parent != null && parent.SingleInputObjects.Count > 0 && parent.SingleOutputObjects.Count > 0)
 			{
-				foreach (AddressObject m_ in parent.SingleOutputObjects)
+				foreach (AddressObject output in parent.SingleOutputObjects)
 				{
-					OutputModule module = new OutputModule(parent, m_);
+					OutputModule module = new OutputModule(parent, output);
 					module.FirstAncestor = parent.FirstAncestor;
 					res.Add(module);
 				}

@@ -11,18 +11,18 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 	{
 		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
 		{
-			PETypeDescriptorContext context2 = context as PETypeDescriptorContext;
-			if (context2 != null)
+			PETypeDescriptorContext peContext = context as PETypeDescriptorContext;
+			if (peContext != null)
 			{
-				return context2.PropertyAdapter is RadioAdapter;
+				return peContext.PropertyAdapter is RadioAdapter;
 			}
 			return base.CanConvertFrom(context, sourceType);
 		}
 
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
 		{
-			PETypeDescriptorContext context2 = context as PETypeDescriptorContext;
-			if ((context2 != null) && (context2.PropertyAdapter is RadioAdapter))
+			PETypeDescriptorContext peContext = context as PETypeDescriptorContext;
+			if ((peContext != null) && (peContext.PropertyAdapter is RadioAdapter))
 			{
 				return value;
 			}

@@ -99,16 +99,16 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             List<DeviceItem> list = this.Modules as List<DeviceItem>;
             if (list == null) return;
 
-            var list2 = new List<DeviceItem>();
+            var modulesSet = new List<DeviceItem>();
             list.Sort((x,y) => x.PositionNumber - y.PositionNumber);
             foreach (DeviceItem deviceItem in list)
             {
                 if (!deviceItem.Name.Contains(DriveSeparator))
-                { list2.Add(deviceItem); continue; }
-                this.SeparatedModules.Add(new List<DeviceItem>(list2));
-                list2.Clear();
+                { modulesSet.Add(deviceItem); continue; }
+                this.SeparatedModules.Add(new List<DeviceItem>(modulesSet));
+                modulesSet.Clear();
             }
-            this.SeparatedModules.Add(new List<DeviceItem>(list2));
+            this.SeparatedModules.Add(new List<DeviceItem>(modulesSet));
         }
     }
 }

@@ -38,16 +38,16 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 		internal override IBrowsableCollection GetCollection2(IBrowsable parent, IBrowsingFilter filter)
 		{
 			ExpressionTreeGenerator tree = new ExpressionTreeGenerator(DriveIsValid);
-			IBrowsingFilter unknownExpr = (filter == null) ? null : filter.GetExpressionTree(tree) as IBrowsingFilter;
-			return GetSelectables(parent, Create, unknownExpr);
+			IBrowsingFilter telegramFilter = (filter == null) ? null : filter.GetExpressionTree(tree) as IBrowsingFilter;
+			return GetSelectables(parent, Create, telegramFilter);
 		}
 
 		internal virtual bool IsValid(IList<int> allowedIds)
 		{
 			if (Telegram.IdGetter == null)
 				return false;
-			int nonAnonId = Telegram.IdGetter(Telegram.IdCoreObject);
-			return allowedIds.Contains(nonAnonId);
+			int telegramId = Telegram.IdGetter(Telegram.IdCoreObject);
+			return allowedIds.Contains(telegramId);
 		}
 
 		protected static bool DriveIsValid(IBrowsable browsable, IList<int> allowedIds)

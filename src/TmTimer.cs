@@ -60,7 +60,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             { return result; }
             foreach (DeviceItem m in module.LinkedDeviceItems.FindAll(x => x.Subtype == "S71500.TM.Timer" || x.Subtype == "ET200SP.TM.TMTimer"))
             {
-                TmTimer timer = this._create(m);
+                TmTimer timer = this.Create(m);
                 result.Add(timer);
             }
             return result;
@@ -85,7 +85,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             DeviceItem parentItem = addressModule.LinkedParent; // get parentItem
             if (parentItem.Subtype == "S71500.TM.Timer" || parentItem.Subtype == "ET200SP.TM.TMTimer")
             {
-                result.Add(this._create(parentItem, addressModule));
+                result.Add(this.Create(parentItem, addressModule));
             }
             return result;
         }
@@ -96,7 +96,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         /// <param name="item">DeviceItem</param>
         /// <param name="addressModule">Addressing the module</param>
         /// <returns>TmTimer</returns>
-        private TmTimer _create(DeviceItem item, DeviceItem addressModule = null)
+        private TmTimer Create(DeviceItem item, DeviceItem addressModule = null)
         {
             return TmTimerFactory.CreateTMTimer(item,
                 (string x) => (x.StartsWith(@"IX_DI.") || x.StartsWith(@"IX_MI")) && !x.EndsWith(".X"),

@@ -49,7 +49,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             telegram.Name = addressParent != null ? addressParent.Name : module.Name;
             
         }
-        private BrowsableCollection GetBrowsables(HeadDeviceItem head, DeviceItem root, DeviceObject parent1)
+        private BrowsableCollection GetBrowsables(HeadDeviceItem head, DeviceItem root, DeviceObject parent)
         {
             BrowsableCollection HeadDeviceItems = new BrowsableCollection();
 
@@ -98,15 +98,15 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                     if (t_adrs.Count == 2 &&  GetTelegramId(submodule.CoreObject) != -1)
                     {   
                         TorqueNormModule telegram = new TorqueNormModule(head, submod, t_adrs);
-                        if (parent1 != null)
-                        { telegram.FirstAncestor = parent1.FirstAncestor; }
+                        if (parent != null)
+                        { telegram.FirstAncestor = parent.FirstAncestor; }
                         HeadDeviceItems.Add(telegram);
                     }
                     else if(t_adrs.Count == 2 && _ShowAllModules)
                     {
                         TorqueNormModule normal = new TorqueNormModule(head, submod, t_adrs);
-                        if (parent1 != null)
-                        { normal.FirstAncestor = parent1.FirstAncestor; }
+                        if (parent != null)
+                        { normal.FirstAncestor = parent.FirstAncestor; }
                         HeadDeviceItems.Add(normal);
                     }
                     else
@@ -120,8 +120,8 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
                 if (adrs.FindAll(AddressObject.IsOutput).Count == 1 && adrs.FindAll(AddressObject.IsInput).Count == 1)
                 {
                     TorqueNormModule normal = new TorqueNormModule(head, submod, adrs);
-                    if (parent1 != null)
-                    { normal.FirstAncestor = parent1.FirstAncestor; }
+                    if (parent != null)
+                    { normal.FirstAncestor = parent.FirstAncestor; }
                     HeadDeviceItems.Add(normal);
                 }
             }

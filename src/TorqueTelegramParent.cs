@@ -29,9 +29,9 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         protected override string GetName()
         {
             // Prefer the telegram name, otherwise the name of the root item
-            string s_name = this.Drive?.Telegram?.Name;
-            if (!string.IsNullOrEmpty(s_name))
-                return s_name;
+            string name = this.Drive?.Telegram?.Name;
+            if (!string.IsNullOrEmpty(name))
+                return name;
             else if (this.Root != null)
                 return this.Root?.Name;
             else

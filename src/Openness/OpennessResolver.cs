@@ -91,7 +91,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Openness
             int localaddr = GetAddress(coreObject, AddressObject.IsInput);
             if (-1 == localaddr) return false;
             DeviceItem di = new DeviceItem(coreObject);
-            return _resolveChannelAddress(di, (int)channelIndex, ChannelIoType.Input, out address);
+            return ResolveChannelAddress(di, (int)channelIndex, ChannelIoType.Input, out address);
         }
 
         public bool ResolveChannelAddress(IBrowsable channel, ChannelIoType ioType, out int address)
@@ -99,12 +99,12 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Openness
             address = -1;
             ICoreObject coreObject;
             ChannelType type;
-            Siemens.Welrator.HwConfiguration.Basics.Services.Openness.ChannelIoType de;
+            Siemens.Welrator.HwConfiguration.Basics.Services.Openness.ChannelIoType hwcnIoType;
             int channelNumber;
-            bool bResult = HWCNOpennessSupport.GetOpennessChannelInformation(channel, out coreObject, out type, out de, out channelNumber);
+            bool bResult = HWCNOpennessSupport.GetOpennessChannelInformation(channel, out coreObject, out type, out hwcnIoType, out channelNumber);
             if (!bResult) return bResult;
             DeviceItem di = new DeviceItem(coreObject);
-            return _resolveChannelAddress(di, channelNumber, ioType, out address);
+            return ResolveChannelAddress(di, channelNumber, ioType, out address);
         }
 
         public IBrowsable InputOutputModule(int address)
@@ -130,12 +130,12 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Openness
         public IBrowsable InputModule(int address, out int channelIndex)
         {
             channelIndex = -1;
-            ICoreObject corebject;
-            if (address < 0 || !_resolveChannelNumber(true, address, out corebject, out channelIndex))
+            ICoreObject coreObject;
+            if (address < 0 || !ResolveChannelNumber(true, address, out coreObject, out channelIndex))
             {
                 return null;
             }
-            return HWCNOpennessSupport.GetOpennessDeviceItemBrowsable(corebject);
+            return HWCNOpennessSupport.GetOpennessDeviceItemBrowsable(coreObject);
         }
 
         public IBrowsable OutputModule(int address)
@@ -154,7 +154,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Openness
             if (address < 0) return null;
             int channelNumber = -1;
             ICoreObject coreObject;
-            if (!_resolveChannelNumber(bInput, address, out coreObject, out channelNumber)) return null;
+            if (!ResolveChannelNumber(bInput, address, out coreObject, out channelNumber)) return null;
             return HWCNOpennessSupport.GetOpennessChannelBrowsable(coreObject, ChannelType.Technology, Siemens.Welrator.HwConfiguration.Basics.Services.Openness.ChannelIoType.Complex, channelNumber);
         }
         #endregion
@@ -205,22 +205,22 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Openness
             return collection;
         }
 
-        private bool _resolveChannelAddress(DeviceItem addressModule, int channelNumber, ChannelIoType ioType, out int address)
+        private bool ResolveChannelAddress(DeviceItem addressModule, int channelNumber, ChannelIoType ioType, out int address)
         {
             address = -1;
             bool bInput = (ioType == ChannelIoType.Input || ioType == ChannelIoType.None);
-            IOpennessChannelHelper helper = _retrieveInformation(addressModule, bInput, address, channelNumber, _Channel_Predicate, out address);
+            IOpennessChannelHelper helper = RetrieveInformation(addressModule, bInput, address, channelNumber, ChannelPredicate, out address);
             return (helper != null);
         }
  
-        private bool _resolveChannelNumber(bool bInput, int address, out ICoreObject moduleIn, out int channelNumber)
+        private bool ResolveChannelNumber(bool bInput, int address, out ICoreObject moduleIn, out int channelNumber)
         {
             channelNumber = -1;
             moduleIn = FindModuleFromBitAddress((uint)address, bInput ? IoType.Input : IoType.Output);
             if (null == moduleIn) { return false; }
             DeviceItem addressModule = new DeviceItem(moduleIn);
             int localaddress = -1;
-            IOpennessChannelHelper helper = _retrieveInformation(addressModule, bInput, address, -1, _Address_Predicate, out localaddress);
+            IOpennessChannelHelper helper = RetrieveInformation(addressModule, bInput, address, -1, AddressPredicate, out localaddress);
             if (null != helper)
             {
                 channelNumber = helper.GetChannelNumber();
@@ -229,7 +229,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Openness
             return false;
         }
 
-        private bool _Address_Predicate(IBrowsable x, bool bInput, int address, int channelNumber, out int locAddress)
+        private bool AddressPredicate(IBrowsable x, bool bInput, int address, int channelNumber, out int locAddress)
         {
             locAddress = -1;
             IOpennessChannelHelper helper = x as IOpennessChannelHelper;
@@ -240,7 +240,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Openness
             return locAddress == address;
         }
 
-        private bool _Channel_Predicate(IBrowsable x, bool bInput, int address, int channelNumber, out int locAddress)
+        private bool ChannelPredicate(IBrowsable x, bool bInput, int address, int channelNumber, out int locAddress)
         {
             locAddress = -1;
             IOpennessChannelHelper helper = x as IOpennessChannelHelper;
@@ -250,7 +250,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Openness
             return false;
         }
 
-        private IOpennessChannelHelper _retrieveInformation(DeviceItem addressModule, bool bInput, int address, int channelNumber, Browsable_Predicate pred, out int locAddress)
+        private IOpennessChannelHelper RetrieveInformation(DeviceItem addressModule, bool bInput, int address, int channelNumber, BrowsablePredicate pred, out int locAddress)
         {
             locAddress = -1;
             BrowsableCollection channels = GetBrowsablesFromModule(addressModule, (uint)address);
@@ -268,7 +268,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Openness
             return null;
         }
 
-        private delegate bool Browsable_Predicate(IBrowsable x, bool bInput, int address, int channelNumber, out int locAddress);
+        private delegate bool BrowsablePredicate(IBrowsable x, bool bInput, int address, int channelNumber, out int locAddress);
 
         private ICoreObject m_target;
         private IWorkingContext m_workingContext;
