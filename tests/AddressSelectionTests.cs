@@ -4,7 +4,7 @@ using Xunit;
 namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
 {
     /// <summary>
-    /// Jobs 1 and 2: an I/O address or a bit address selects the drive object.
+    /// An I/O address or a bit address selects the drive object.
     /// </summary>
     public class AddressSelectionTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
 {
     /// <summary>
-    /// Jobs 3, 5 and 7: the axis by name, the picker contexts browsed through the generic browser, the encoders.
+    /// The axis by name, the picker contexts browsed through the generic browser, the encoders.
     /// </summary>
     public class BrowsingTests
     {

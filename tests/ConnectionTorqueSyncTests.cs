@@ -12,7 +12,7 @@ using Xunit;
 namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
 {
     /// <summary>
-    /// Jobs 4, 8 and 9: the connection kind, the torque telegram and the ToDo sync service.
+    /// The connection kind, the torque telegram and the ToDo sync service.
     /// </summary>
     public class ConnectionTorqueSyncTests
     {

@@ -9,7 +9,7 @@ using ChannelIoType = Siemens.Welrator.Tech.Base.DOSelector.Openness.ChannelIoTy
 namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
 {
     /// <summary>
-    /// Job 6: the Openness address resolver of a CPU.
+    /// The Openness address resolver of a CPU.
     /// </summary>
     public class OpennessResolverTests
     {

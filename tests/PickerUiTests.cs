@@ -12,7 +12,7 @@ using Xunit;
 namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
 {
     /// <summary>
-    /// Job 10: the picker control, its type editor and the picker dialog, on real WinForms (under Xvfb).
+    /// The picker control, its type editor and the picker dialog, on real WinForms (under Xvfb).
     /// </summary>
     public class PickerUiTests
     {
