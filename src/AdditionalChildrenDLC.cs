@@ -156,7 +156,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         /// <remarks>The method GetChildren was added with the interface.It is implemented normaly.</remarks>
         public bool SupportsMultiRelationQuery
         {
-            get { return true; }
+            get { return false; }
         }
         #endregion IGenericBrowserBrowsingExtension
 

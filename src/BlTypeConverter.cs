@@ -34,7 +34,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         {
             IPETypeDescriptorContext peContext = context as IPETypeDescriptorContext;
             return
-                (destinationType == typeof(String) &&
+                (destinationType == typeof(String) && peContext != null &&
                 (peContext.PropertyAdapter.PropertyType == typeof(BlAxis) ||
                 peContext.PropertyAdapter.PropertyType == typeof(BlDevice) ||
                 peContext.PropertyAdapter.PropertyType == typeof(BlAddress) ||

@@ -37,6 +37,8 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
         #endregion override
         #region private methods
         private DOSelectorControl m_Control;
+        // the answer of the last picker control, kept when the control is disposed
+        private bool m_OkClicked = true;
 
         private void m_Control_VisibleChanged(object sender, EventArgs e)
         {
@@ -61,6 +63,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
             if (null != m_Control && !m_Control.Disposing)
             {
+                m_OkClicked = m_Control.OkClicked;
                 m_Control.Dispose();
                 m_Control = null;
             }
@@ -71,7 +74,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
 
         public bool OkClicked
         {
-            get { return (m_Control==null || m_Control.OkClicked); }
+            get { return (m_Control==null ? m_OkClicked : m_Control.OkClicked); }
         }
 
         protected override object Value

@@ -53,8 +53,12 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             }
             else
             {
-                c.Add(new LocalModulesFolder(new DeviceItem
-                    (parent as ICoreObject)));
+                LocalModulesFolder res = new LocalModulesFolder(new DeviceItem
+                    (parent as ICoreObject));
+                if (filter == null || filter.MatchesFilter(res))
+                {
+                    c.Add(res);
+                }
             }
 
             return c;

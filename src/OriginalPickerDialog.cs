@@ -34,6 +34,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector
             {
                 m_Selection = objPickerDialog.Selection;
             }
+            objPickerDialog.Dispose();
             return dialogResult;
         }
 

@@ -181,6 +181,24 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
         }
 
         [Fact]
+        public void LocalModulesFolderOfADeviceThatIsNotTheControllerKeepsTheFilter()
+        {
+            string relation = Prefix + "Browsing.PLC.Folder";
+
+            Assert.Single(DriveObject.GetChildren(relation, m_Configuration.Head, new EqualsFilter(Prefix + "DriveObject.Name", "Local modules", false)));
+            Assert.Empty(DriveObject.GetChildren(relation, m_Configuration.Head, new EqualsFilter(Prefix + "DriveObject.Name", "Builtins", false)));
+        }
+
+        [Fact]
+        public void ExtensionAnswersAQueryOfSeveralRelationsOnlyWhereItSaysItSupportsThem()
+        {
+            IGenericBrowserBrowsingExtension extension = (IGenericBrowserBrowsingExtension)m_Configuration.WorkingContext.DlcManager.Load(Prefix + "Extension");
+            string[] relations = { Prefix + "Browsing.PLC.Folder", Prefix + "Browsing.PLC.Builtins" };
+
+            Assert.Equal(extension.SupportsMultiRelationQuery, extension.GetChildren(m_Configuration.Head, relations, null, null, BrowsableCollectionBehavior.None) != null);
+        }
+
+        [Fact]
         public void SelectableCheckerAcceptsOnlyTheDriveObjectsThatCanBeConnected()
         {
             ObjectPickerContext context = Context(DOSelectorTypes.Auto);

@@ -42,6 +42,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
             DOSelectorUITypeEditor editor = (DOSelectorUITypeEditor)adapter["Axis"].TypeEditor;
             Assert.IsType<DOSelectorContext4TM>(editor.ObjectPickerInterface.ObjectPickerContext);
             Assert.IsType<BlTypeConverter>(adapter["Axis"].TypeConverter);
+            Assert.False(adapter["Axis"].TypeConverter.CanConvertTo(typeof(string)));
             Assert.Equal("1", objects["RadioButtons"].StringValue);
             Assert.Equal(1, changes);
 

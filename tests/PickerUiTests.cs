@@ -156,6 +156,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
             Assert.Equal(axis, Host.AsString(axisAdapter));
             Assert.Equal(axis == "" ? "" : "260", Host.AsString(adapter["Input"]));
             Assert.True(service.Closed);
+            Assert.Equal(button == "OkButton", ((DOSelectorUITypeEditor)editor).OkClicked);
         }
 
         [Fact]
@@ -165,6 +166,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
             dialog.PickerContext = (ObjectPickerContext)DOSelectorContextFactory.CreateContext(DOSelectorTypes.TM, m_Provider);
             dialog.WorkingContext = m_Configuration.WorkingContext;
             string title = null;
+            ObjectPickerDialog shownDialog = null;
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
@@ -172,6 +174,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
                 if (shown == null) return;
                 timer.Stop();
                 title = shown.Text;
+                shownDialog = shown;
                 Choose(shown, "TM PosInput 2_1", "Channel 1");
                 ((Button)shown.AcceptButton).PerformClick();
             };
@@ -182,6 +185,7 @@ namespace Siemens.Welrator.Tech.Base.DOSelector.Tests
             Assert.Equal(DialogResult.OK, result);
             Assert.Equal("Select drive object", title);
             Assert.Equal(1u, Assert.IsType<TelegramDrive>(dialog.Selection).Channel);
+            Assert.True(shownDialog.IsDisposed);
         }
 
         /// <summary>
